@@ -1526,10 +1526,24 @@ namespace galroBex.eDX
 
 		internal void Save(Stream stm, Encoding encoding)
 		{
+			StreamWriter writer = null;
+			try
+			{
+				writer = new StreamWriter(stm, encoding);
+				SaveSpecial(writer);
+			}
+			finally
+			{
+				if(writer != null)
+				{
+					writer.Close();
+				}
+			}
 		}
 
 		internal void Save(TextWriter writer)
 		{
+			SaveSpecial(writer);
 		}
 
 		/// <summary>
@@ -1915,7 +1929,7 @@ namespace galroBex.eDX
 			RemoveRange,
 		}
 
-		internal static System.Drawing.Point TEXT_POSITION_INVALID;
+		internal static System.Drawing.Point TEXT_POSITION_INVALID = new System.Drawing.Point(-1, -1);
 
 	} // class eDX::Document
 }

@@ -60,6 +60,12 @@ namespace galroBex.eDX
 		/// actions form one step.
 		/// </summary>
 		internal int				SequenceLength; // If 0, InsertChar follows
+
+		internal TextActionItem(Document.ActionType Type)
+		{
+			m_eType = Type;
+			m_UserData = new UserData();
+		}
 	}
 	#endregion	
 	

@@ -572,9 +572,9 @@ namespace galroBex.eDX
 				{	
 					Line pLine = Lines[j];
 					int Length = pLine.Length;
-					// On the line just before searchend, the scan is limited to columns below
-					// searchend.X. Empty lines are skipped.
-					while(Length != 0 && i < Length && (j == searchend.Y - 1 ? i < searchend.X : true))
+					// On searchend's own line, the scan is limited to columns below searchend.X.
+					// Empty lines are skipped.
+					while(Length != 0 && i < Length && (j == searchend.Y ? i < searchend.X : true))
 					{	
 						if(regexp == null)
 						{
@@ -658,7 +658,7 @@ namespace galroBex.eDX
 				{	
 					Line pLine = Lines[j];
 					int Length = pLine.Length;
-					while(Length != 0 && i < Length && (j == searchend.Y - 1 ? i < searchend.X : true))
+					while(Length != 0 && i < Length && (j == searchend.Y ? i < searchend.X : true))
 					{	
 						if(regexp == null)
 						{

@@ -9,6 +9,8 @@ namespace galroBex.eDX
 	internal class GdiEmul {
 		public GdiEmul() {}
 		public static void RoundRect(Graphics g, Pen p, Brush b, Rectangle rect, int radius) {
+			FillRoundRect(g, b, rect, radius);
+			DrawRoundRect(g, p, rect, radius);
 		}
 		public static void DrawRoundRect(Graphics g, Pen p, Rectangle rect, int radius) {
 			DrawRoundRect(g, p, rect.X, rect.Y, rect.Width, rect.Height, radius);

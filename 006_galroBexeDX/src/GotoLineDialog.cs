@@ -103,7 +103,7 @@ namespace galroBex.eDX
 
 		private void GotoLineDialog_Load(object sender, System.EventArgs e)
 		{
-			label1.Text = "Line number (1 - "+(LineCount+1) + "):";
+			label1.Text = "Line number (1 - "+LineCount + "):";
 
 			// The entry is 1-based.
 			numericUpDown1.Minimum = 1;

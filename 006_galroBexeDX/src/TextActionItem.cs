@@ -655,18 +655,19 @@ namespace galroBex.eDX
 
         public int FindText(Regex regex, ref int nOffset, ref int MatchLength)
         {
-            // Only the text from nOffset onward is matched, so the returned index is relative to
-            // nOffset and not to the start of the line.
+            // Only the text from nOffset onward is matched; the returned index counts from the
+            // start of the line.
+            int Start = nOffset;
             Match m = regex.Match(ToString(nOffset));
 
             if( null != m )
             {
                 if( m.Success == true )
                 {
-                    // nOffset moves forward by the match length, not to the end of the match.
-                    nOffset += m.Length;
+                    // nOffset moves to the end of the match.
+                    nOffset = Start + m.Index + m.Length;
                     MatchLength = m.Length;
-                    return m.Index;
+                    return Start + m.Index;
                 }
             }
             nOffset = Data.Length;
@@ -705,8 +706,8 @@ namespace galroBex.eDX
 					// A hit counts as a whole word when the characters on both sides of it, if
 					// any, are not symbol characters; the line's start and end count as
 					// boundaries.
-					if( ( ( iText == 0 ) || ( iText + FindLength == Data.Length ) || ( __iscsym( Data[iText-1] ) == false ) ) &&
-                        ((iText + FindLength == Data.Length - 1) || (iText + FindLength == Data.Length) || ( __iscsym( Data[iText + FindLength] ) == false )))
+					if( ( ( iText == 0 ) || ( __iscsym( Data[iText-1] ) == false ) ) &&
+                        ((iText + FindLength == Data.Length) || ( __iscsym( Data[iText + FindLength] ) == false )))
 					{
 						return iText;
 					}

@@ -6,7 +6,7 @@ namespace galroBex.Licensing {
 	/// Holds no state and exposes no members; the constructor does nothing, so creating one has no
 	/// effect on the native store or licensing calls.
 	/// </summary>
-	public class eSellerateEngine {
+	public partial class eSellerateEngine {
 
 		#region Ctor
 

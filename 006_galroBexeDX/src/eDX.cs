@@ -590,29 +590,27 @@ namespace galroBex.eDX
 				float[] xs = ColumnOffsets(l);
 				TextCategory[] Types = Categorize(s, ref InBlock);
 
-				// runs of characters with the same colours
-				int Start = 0;
-				while (Start < s.Length)
+				// runs of characters with the same colours: the backgrounds first, then each
+				// character at its own offset, so that the caret stands between the right ones
+				for (int Pass = 0; Pass < 2; Pass++)
 				{
-					bool Selected = IsSelected(Start, y, SelStart, SelEnd);
-					int End = Start + 1;
-					while (End < s.Length && Types[End] == Types[Start] && s[End] != '\t' && s[Start] != '\t'
-						&& Selected == IsSelected(End, y, SelStart, SelEnd))
-						End++;
-					Color Fore, Back;
-					GetColors(Types[Start], out Fore, out Back);
-					if (Selected)
+					for (int Start = 0, End; Start < s.Length; Start = End)
 					{
-						Fore = TextSelectionForeColor;
-						Back = TextSelectionBackColor;
+						bool Selected = IsSelected(Start, y, SelStart, SelEnd);
+						for (End = Start + 1; End < s.Length && Types[End] == Types[Start] && Selected == IsSelected(End, y, SelStart, SelEnd); End++)
+							;
+						Color Fore, Back;
+						GetColors(Types[Start], out Fore, out Back);
+						using (Brush b = new SolidBrush(Pass == 0 ? (Selected ? TextSelectionBackColor : Back) : (Selected ? TextSelectionForeColor : Fore)))
+						{
+							if (Pass == 0)
+								g.FillRectangle(b, TextLeft + xs[Start], Top, xs[End] - xs[Start], LineHeight);
+							else
+								for (int k = Start; k < End; k++)
+									if (s[k] != '\t')
+										g.DrawString(s[k].ToString(), Font, b, TextLeft + xs[k], Top, Format);
+						}
 					}
-					RectangleF r = new RectangleF(TextLeft + xs[Start], Top, xs[End] - xs[Start], LineHeight);
-					using (Brush b = new SolidBrush(Back))
-						g.FillRectangle(b, r);
-					if (s[Start] != '\t')
-						using (Brush b = new SolidBrush(Fore))
-							g.DrawString(s.Substring(Start, End - Start), Font, b, r.X, r.Y, Format);
-					Start = End;
 				}
 				// a selected line break
 				if (HasSelection && y >= SelStart.Y && y < SelEnd.Y)

@@ -53,9 +53,9 @@ namespace galroBex.SYRERIA
 			// The start offset and the length count characters in linkLabel1.Text, so editing the
 			// text above shifts which words are clickable. These numbers must then be moved with
 			// it.
-			linkLabel1.Links.Add(311,16, "http://www.product-site.example/products/SYRERIA");
+			linkLabel1.Links.Add(314,16, "http://www.product-site.example/products/SYRERIA");
 			// The LinkData string is what linkLabel1_LinkClicked hands to Process.Start.
-			linkLabel1.Links.Add(396,16, "http://www.product-site.example/products/edx");
+			linkLabel1.Links.Add(402,16, "http://www.product-site.example/products/edx");
 
 			// A missing resource or malformed RTF only leaves the info page empty. The finally
 			// block closes the stream even when reading throws.

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Reflection;
 using System.Xml.Serialization;
+using galroBex.SYRERIA;
 
 namespace EDXPad
 {

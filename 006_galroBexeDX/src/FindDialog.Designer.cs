@@ -80,14 +80,14 @@ namespace galroBex.eDX
 																				 this.RegExEnable});
 			this.panel1.Location = new System.Drawing.Point(8, 36);
 			this.panel1.Name = "panel1";
-			this.panel1.Size = new System.Drawing.Size(284, 48);
+			this.panel1.Size = new System.Drawing.Size(296, 48);
 			this.panel1.TabIndex = 5;
 			// 
 			// MatchCase
 			// 
 			this.MatchCase.Location = new System.Drawing.Point(0, 0);
 			this.MatchCase.Name = "MatchCase";
-			this.MatchCase.Size = new System.Drawing.Size(120, 24);
+			this.MatchCase.Size = new System.Drawing.Size(140, 24);
 			this.MatchCase.TabIndex = 0;
 			this.MatchCase.Text = "Match &case";
 			this.MatchCase.CheckedChanged += new System.EventHandler(this.MatchCase_CheckedChanged);
@@ -96,14 +96,14 @@ namespace galroBex.eDX
 			// 
 			this.MatchWholeWord.Location = new System.Drawing.Point(0, 24);
 			this.MatchWholeWord.Name = "MatchWholeWord";
-			this.MatchWholeWord.Size = new System.Drawing.Size(120, 24);
+			this.MatchWholeWord.Size = new System.Drawing.Size(140, 24);
 			this.MatchWholeWord.TabIndex = 1;
 			this.MatchWholeWord.Text = "Match &whole word";
 			this.MatchWholeWord.CheckedChanged += new System.EventHandler(this.MatchWholeWord_CheckedChanged);
 			// 
 			// SearchUp
 			// 
-			this.SearchUp.Location = new System.Drawing.Point(128, 0);
+			this.SearchUp.Location = new System.Drawing.Point(140, 0);
 			this.SearchUp.Name = "SearchUp";
 			this.SearchUp.Size = new System.Drawing.Size(156, 24);
 			this.SearchUp.TabIndex = 2;
@@ -112,16 +112,16 @@ namespace galroBex.eDX
 			// 
 			// RegExEnable
 			// 
-			this.RegExEnable.Location = new System.Drawing.Point(128, 24);
+			this.RegExEnable.Location = new System.Drawing.Point(140, 24);
 			this.RegExEnable.Name = "RegExEnable";
 			this.RegExEnable.Size = new System.Drawing.Size(156, 24);
 			this.RegExEnable.TabIndex = 3;
-			this.RegExEnable.Text = "Use &regular expressions";
+			this.RegExEnable.Text = "this.RegExEnable.Text = "Use &regular expressions";Regular expressions";
 			this.RegExEnable.CheckedChanged += new System.EventHandler(this.RegExEnable_CheckedChanged);
 			// 
 			// FindButton
 			// 
-			this.FindButton.Location = new System.Drawing.Point(300, 7);
+			this.FindButton.Location = new System.Drawing.Point(312, 7);
 			this.FindButton.Name = "FindButton";
 			this.FindButton.Size = new System.Drawing.Size(88, 23);
 			this.FindButton.TabIndex = 6;
@@ -130,7 +130,7 @@ namespace galroBex.eDX
 			// 
 			// ReplaceButton
 			// 
-			this.ReplaceButton.Location = new System.Drawing.Point(300, 35);
+			this.ReplaceButton.Location = new System.Drawing.Point(312, 35);
 			this.ReplaceButton.Name = "ReplaceButton";
 			this.ReplaceButton.Size = new System.Drawing.Size(88, 23);
 			this.ReplaceButton.TabIndex = 7;
@@ -139,7 +139,7 @@ namespace galroBex.eDX
 			// 
 			// ReplaceAllButton
 			// 
-			this.ReplaceAllButton.Location = new System.Drawing.Point(300, 63);
+			this.ReplaceAllButton.Location = new System.Drawing.Point(312, 63);
 			this.ReplaceAllButton.Name = "ReplaceAllButton";
 			this.ReplaceAllButton.Size = new System.Drawing.Size(88, 23);
 			this.ReplaceAllButton.TabIndex = 8;
@@ -149,7 +149,7 @@ namespace galroBex.eDX
 			// 
 			// MarkAllButton
 			// 
-			this.MarkAllButton.Location = new System.Drawing.Point(300, 91);
+			this.MarkAllButton.Location = new System.Drawing.Point(312, 91);
 			this.MarkAllButton.Name = "MarkAllButton";
 			this.MarkAllButton.Size = new System.Drawing.Size(88, 23);
 			this.MarkAllButton.TabIndex = 9;
@@ -159,7 +159,7 @@ namespace galroBex.eDX
 			// CloseButton
 			// 
 			this.CloseButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			this.CloseButton.Location = new System.Drawing.Point(300, 119);
+			this.CloseButton.Location = new System.Drawing.Point(312, 119);
 			this.CloseButton.Name = "CloseButton";
 			this.CloseButton.Size = new System.Drawing.Size(88, 23);
 			this.CloseButton.TabIndex = 10;
@@ -170,7 +170,7 @@ namespace galroBex.eDX
 			// 
 			this.AcceptButton = this.FindButton;
 			this.CancelButton = this.CloseButton;
-			this.ClientSize = new System.Drawing.Size(396, 150);
+			this.ClientSize = new System.Drawing.Size(408, 150);
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
 																		  this.label1,
 																		  this.Expression,

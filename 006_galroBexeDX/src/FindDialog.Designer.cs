@@ -116,7 +116,7 @@ namespace galroBex.eDX
 			this.RegExEnable.Name = "RegExEnable";
 			this.RegExEnable.Size = new System.Drawing.Size(156, 24);
 			this.RegExEnable.TabIndex = 3;
-			this.RegExEnable.Text = "this.RegExEnable.Text = "Use &regular expressions";Regular expressions";
+			this.RegExEnable.Text = "&Regular expressions";
 			this.RegExEnable.CheckedChanged += new System.EventHandler(this.RegExEnable_CheckedChanged);
 			// 
 			// FindButton

@@ -173,8 +173,9 @@ namespace galroBex.SYRERIA
 				{
 					int daysUsed = lt.GetDaysUsed(uid);
 					// Arguments are swapped against placeholder order. {1} is the day, {0} is the
-					// 14-day length. Adding one makes zero days used read "day 1 of your 14 day".
-					LicenseInformationLabel.Text = string.Format("Trial Version\r\n\r\nYou are on day {1} of your {0} day trial period", 14, daysUsed + 1);
+					// 14-day length. RegisterUse counts the first day of use as 1, so the count is
+					// the day itself.
+					LicenseInformationLabel.Text = string.Format("Trial Version\r\n\r\nYou are on day {1} of your {0} day trial period", 14, daysUsed);
 				}
 				
 			}

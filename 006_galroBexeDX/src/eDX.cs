@@ -75,7 +75,7 @@ namespace galroBex.eDX
 			BindMove(System.Windows.Forms.Keys.PageDown, delegate { return new Point(CaretPos.X, CaretPos.Y + VisibleLines); });
 			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Home, delegate { return Point.Empty; });
 			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.End, delegate { return Doc.GetTextEndPosition(); });
-			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Left, delegate { return CaretPos.X == 0 ? new Point(Int32.MaxValue, CaretPos.Y - 1) : new Point(Doc.Lines[CaretPos.Y].GetPrevWordPosition(CaretPos.X - 1), CaretPos.Y); });
+			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Left, delegate { return CaretPos.X == 0 ? new Point(CaretPos.Y == 0 ? 0 : Int32.MaxValue, CaretPos.Y - 1) : new Point(Doc.Lines[CaretPos.Y].GetPrevWordPosition(CaretPos.X - 1), CaretPos.Y); });
 			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Right, delegate { return CaretPos.X >= Doc.Lines[CaretPos.Y].Length ? new Point(0, Math.Min(CaretPos.Y + 1, Doc.Lines.Count - 1)) : new Point(Doc.Lines[CaretPos.Y].GetNextWordPosition(CaretPos.X), CaretPos.Y); });
 			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.B, delegate { Point p = Doc.GetMatchBracePosition(CaretPos); return p == Document.TEXT_POSITION_INVALID ? CaretPos : p; });
 			Keys[System.Windows.Forms.Keys.Back] = new KeyHandler(BackSpace);

@@ -111,9 +111,11 @@ namespace galroBex.eDX
 		public event SearchCompleteEventHandler SearchComplete;
 		public event ReplaceCompleteEventHandler ReplaceComplete;
 
+		/// <summary>
+		/// Every edit ends in SetCursor, which updates the scroll bars.
+		/// </summary>
 		private void OnDocumentTextChanged(object sender, EventArgs e)
 		{
-			UpdateScrollBars();
 			Invalidate();
 			OnTextChanged(EventArgs.Empty);
 		}

@@ -149,7 +149,8 @@ namespace galroBex.SYRERIA
 		}
 
 		/// <summary>
-		/// Records a use of the product, so that About shows the right trial day.
+		/// Records a use of the product, so that About shows the right trial day, and keeps the
+		/// trial in force.
 		/// </summary>
 		[STAThread]
 		static void Main()
@@ -162,6 +163,16 @@ namespace galroBex.SYRERIA
 				lt.AddProduct(uid);
 			lt.RegisterUse(uid);
 
+			// Past the 14 day trial with no key, only About's License page opens; the wizard
+			// starts if a key was entered there.
+			if (lt.GetDaysUsed(uid) > 14 && lt.GetSerialKeys(uid).Count == 0)
+			{
+				About about = new About();
+				about.SelectedTab = 2;
+				about.ShowDialog();
+				if (lt.GetSerialKeys(uid).Count == 0)
+					return;
+			}
 			Application.Run(new MainForm());
 		}
 	}

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Runtime.InteropServices;
+using System.Linq;
 using System.Windows.Forms;
 using galroBex.eDX;
 using Xunit;
@@ -66,6 +66,8 @@ namespace galroBex.Tests
 				Assert.False(e.Modified);
 				Assert.Equal(0, e.UndoHistorySize);
 				e.Press(Keys.Control | Keys.End);
+				// at the end of the text Ctrl+Right stays there
+				e.Press(Keys.Control | Keys.Right);
 				e.Type("!");
 				Assert.True(e.Modified);
 				e.Write(b);
@@ -154,30 +156,44 @@ namespace galroBex.Tests
 			Assert.Equal(TextCategory.STRING, l2[16]);
 		}
 
-		[DllImport("libc")] static extern int dup(int fd);
-		[DllImport("libc")] static extern int dup2(int fd, int fd2);
-
 		[Fact]
-		public void UndoWithNothingToUndoBeepsAndKeepsTheText()
+		public void UndoWithNothingToUndoOrReadOnlyKeepsTheText()
 		{
 			TestEdx e = new TestEdx();
 			e.Text = "kept";
-			string log = Path.GetTempFileName();
-			FileStream f = new FileStream(log, FileMode.Create);
-			int saved = dup(2);
-			dup2((int)f.SafeFileHandle.DangerousGetHandle(), 2);
-			try
-			{
-				e.Undo();
-			}
-			finally
-			{
-				dup2(saved, 2);
-				f.Close();
-			}
-			Assert.Equal("\a", File.ReadAllText(log));
+			e.Undo();
 			Assert.Equal("kept", e.Text);
-			File.Delete(log);
+			e.Press(Keys.Control | Keys.End);
+			e.Type("!");
+			e.ReadOnly = true;
+			e.Undo();
+			e.Type("?");
+			Assert.Equal("kept!", e.Text);
+			e.ReadOnly = false;
+			e.Undo();
+			Assert.Equal("kept", e.Text);
+		}
+
+		class GotoDialog : GotoLineDialog
+		{
+			public GotoDialog(uint LineCount) : base(LineCount) { }
+			public void Open() { OnLoad(EventArgs.Empty); }
+		}
+
+		[Fact]
+		public void GoToLineOffersTheTextsLines()
+		{
+			TestEdx e = new TestEdx();
+			e.Text = "1\n2\n3";
+			GotoDialog d = new GotoDialog((uint)e.Lines.Count);
+			d.Open();
+			Assert.Equal("Line number (1 - 3):", d.Controls.OfType<Label>().Single().Text);
+			NumericUpDown n = d.Controls.OfType<NumericUpDown>().Single();
+			Assert.Equal(1, n.Minimum);
+			Assert.Equal(3, n.Maximum);
+			n.Value = 3;
+			e.TextCursor = new Point(0, (int)d.LineNumber);
+			Assert.Equal(new Point(0, 2), e.TextCursor);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Windows.Forms;
 using galroBex.eDX;
 using Xunit;
 
@@ -39,6 +40,12 @@ namespace galroBex.Tests
 			// F3 repeats the last search
 			Assert.Equal(MatchResult.MatchFound, s.SearchAndSelectNext());
 			Assert.Equal(new Point(3, 1), e.TextCursor);
+
+			// a match on the last text line before the final line break
+			e = Make("a\nfoo\n");
+			ctx = null;
+			Assert.Equal(MatchResult.MatchFound, ((ISearchable)e).SearchAndSelect(ref ctx, Args("foo")));
+			Assert.Equal(new Point(3, 1), e.TextCursor);
 		}
 
 		[Fact]
@@ -49,6 +56,12 @@ namespace galroBex.Tests
 			Assert.Equal(MatchResult.MatchFound, ((ISearchable)e).SearchAndSelect(ref ctx, Args("foo", true, true)));
 			Assert.Equal(new Point(17, 0), e.TextCursor);
 			Assert.True(e.HasSelection);
+
+			// one character before the line's end, next to a symbol character, is no whole word
+			e = Make("foo1\nfoo");
+			ctx = null;
+			Assert.Equal(MatchResult.MatchFound, ((ISearchable)e).SearchAndSelect(ref ctx, Args("foo", true, true)));
+			Assert.Equal(new Point(3, 1), e.TextCursor);
 		}
 
 		[Fact]
@@ -72,6 +85,12 @@ namespace galroBex.Tests
 			Assert.False(e.Lines[1].IsBookmark);
 			Assert.True(e.Lines[2].IsBookmark);
 			Assert.False(e.Lines[3].IsBookmark);
+
+			// with bookmarks already set, a text that is nowhere is no match
+			MatchResult r = MatchResult.None;
+			e.SearchComplete += delegate(object s, SearchCompleteEventArgs a) { r = a.Result; };
+			((ISearchable)e).SearchAndMark(Args("zzz"));
+			Assert.Equal(MatchResult.NoMatchFound, r);
 		}
 
 		[Fact]
@@ -107,6 +126,8 @@ namespace galroBex.Tests
 		public void NoMatch()
 		{
 			TestEdx e = Make("abc");
+			e.TextCursor = new Point(1, 0);
+			e.Press(Keys.Shift | Keys.Right);
 			MatchResult searched = MatchResult.None, replaced = MatchResult.None;
 			e.SearchComplete += delegate(object s, SearchCompleteEventArgs a) { searched = a.Result; };
 			e.ReplaceComplete += delegate(object s, ReplaceCompleteEventArgs a) { replaced = a.Result.MatchResult; };
@@ -114,6 +135,9 @@ namespace galroBex.Tests
 			Assert.Equal(MatchResult.NoMatchFound, ((ISearchable)e).SearchAndSelect(ref ctx, Args("zzz")));
 			Assert.Equal(MatchResult.NoMatchFound, ((IReplaceable)e).ReplaceAll(Args("zzz"), "y").MatchResult);
 			Assert.Equal("abc", e.Text);
+			// the caret and the selection stay
+			Assert.Equal(new Point(2, 0), e.TextCursor);
+			Assert.True(e.HasSelection);
 			Assert.Equal(MatchResult.NoMatchFound, searched);
 			Assert.Equal(MatchResult.NoMatchFound, replaced);
 		}

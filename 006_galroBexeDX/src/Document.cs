@@ -617,14 +617,16 @@ namespace galroBex.eDX
 		/// <summary>
 		/// Uses the same range and wrap rules as FindText. Each line with at least one match is
 		/// bookmarked and redrawn, and the scan moves to the next line after the first hit.
+		/// Returns whether any line matched.
 		/// </summary>
-		internal void FindTextMarkLines(Point Start, Point End, string Expression, bool Matchcase, bool Wholeword, bool RegExp)
+		internal bool FindTextMarkLines(Point Start, Point End, string Expression, bool Matchcase, bool Wholeword, bool RegExp)
 		{
 			// configure start/end of range to be searched
 			Point lookingat = Start;
 			Point searchend = End;
 			bool retried = false;
 			bool searchinreverse = false;
+			bool marked = false;
 
 			// attempt to create regexp object
 			Regex regexp = null;
@@ -641,7 +643,7 @@ namespace galroBex.eDX
 				}
 				catch (ArgumentException )
 				{
-					return;
+					return false;
 				}
 			}
 
@@ -666,6 +668,7 @@ namespace galroBex.eDX
 							if(nMatch != -1)
 							{
 								pLine.IsBookmark = true;
+								marked = true;
 								OnUpdate(new UpdateEventArgs(UpdateHint.InvalidateLine, new Point(0,j)));
 								break;
 							}
@@ -677,6 +680,7 @@ namespace galroBex.eDX
 							if(nMatch != -1)
 							{
 								pLine.IsBookmark = true;
+								marked = true;
 								OnUpdate(new UpdateEventArgs(UpdateHint.InvalidateLine, new Point(0,j)));
 								break;
 							}
@@ -696,6 +700,7 @@ namespace galroBex.eDX
 					searchend = End;
 				}
 			};
+			return marked;
 		}
 
 		internal Point FindAnyCharOfString(Point pointStart, string str)

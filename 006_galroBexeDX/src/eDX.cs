@@ -32,7 +32,6 @@ namespace galroBex.eDX
 		private ScrollBar HScroll;
 
 		private bool insertMode = true;
-		private bool readOnly;
 		private bool selectionMarginEnabled = true;
 		private int tabSize = 4;
 		private Hashtable CharWidths = new Hashtable();
@@ -76,7 +75,7 @@ namespace galroBex.eDX
 			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Home, delegate { return Point.Empty; });
 			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.End, delegate { return Doc.GetTextEndPosition(); });
 			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Left, delegate { return CaretPos.X == 0 ? new Point(CaretPos.Y == 0 ? 0 : Int32.MaxValue, CaretPos.Y - 1) : new Point(Doc.Lines[CaretPos.Y].GetPrevWordPosition(CaretPos.X - 1), CaretPos.Y); });
-			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Right, delegate { return CaretPos.X >= Doc.Lines[CaretPos.Y].Length ? new Point(0, Math.Min(CaretPos.Y + 1, Doc.Lines.Count - 1)) : new Point(Doc.Lines[CaretPos.Y].GetNextWordPosition(CaretPos.X), CaretPos.Y); });
+			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Right, delegate { return CaretPos.X >= Doc.Lines[CaretPos.Y].Length ? new Point(CaretPos.Y == Doc.Lines.Count - 1 ? Int32.MaxValue : 0, CaretPos.Y + 1) : new Point(Doc.Lines[CaretPos.Y].GetNextWordPosition(CaretPos.X), CaretPos.Y); });
 			BindMove(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.B, delegate { Point p = Doc.GetMatchBracePosition(CaretPos); return p == Document.TEXT_POSITION_INVALID ? CaretPos : p; });
 			Keys[System.Windows.Forms.Keys.Back] = new KeyHandler(BackSpace);
 			Keys[System.Windows.Forms.Keys.Delete] = new KeyHandler(Delete);
@@ -209,8 +208,8 @@ namespace galroBex.eDX
 
 		public bool ReadOnly
 		{
-			get { return readOnly; }
-			set { readOnly = value; }
+			get { return Doc.ReadOnly; }
+			set { Doc.ReadOnly = value; }
 		}
 
 		public int TabSize
@@ -1084,9 +1083,9 @@ namespace galroBex.eDX
 		public void SearchAndMark(SearchArguments Args)
 		{
 			LastSearch = Args;
-			Doc.FindTextMarkLines(Point.Empty, Point.Empty, Args.Expression, Args.CaseSensitive, Args.WholeWords, Args.RegExp);
+			bool Marked = Doc.FindTextMarkLines(Point.Empty, Point.Empty, Args.Expression, Args.CaseSensitive, Args.WholeWords, Args.RegExp);
 			Invalidate();
-			OnSearchComplete(Doc.GetBookmarkCount() != 0 ? MatchResult.MatchFound : MatchResult.NoMatchFound);
+			OnSearchComplete(Marked ? MatchResult.MatchFound : MatchResult.NoMatchFound);
 		}
 
 		/// <summary>
@@ -1131,7 +1130,8 @@ namespace galroBex.eDX
 				r.Count++;
 			}
 			Doc.EndUndoSequence();
-			SetCursor(From, false);
+			if (r.Count != 0)
+				SetCursor(From, false);
 			r.MatchResult = r.Count != 0 ? MatchResult.MatchesReplaced : MatchResult.NoMatchFound;
 			return OnReplaceComplete(r);
 		}

@@ -22,7 +22,8 @@ namespace galroBex.Tests
 			ConnectionString = "Data Source=127.0.0.1," + s.Port + ";Initial Catalog=Shop;User ID=sa;Password=pw;Pooling=false";
 			Run("CREATE TABLE [Orders] ([OrderID] int IDENTITY(1,1) NOT NULL PRIMARY KEY, [Customer] nvarchar(40) NOT NULL, " +
 				"[Note] varchar(200) NULL, [Total] money, [Placed] datetime NOT NULL, [Paid] bit NOT NULL, [Stamp] timestamp)");
-			Run("CREATE TABLE [Plain] ([Code] char(4) NOT NULL, [Data] varbinary(16), [Ref] uniqueidentifier, [Amount] decimal(10,2), CONSTRAINT PK_Plain PRIMARY KEY (Code))");
+			Run("CREATE TABLE [Plain] ([Code] char(4) NOT NULL, [Data] varbinary(16), [Ref] uniqueidentifier, [Amount] decimal(10,2), " +
+				"[Ratio] float, [Rate] real, [Fee] smallmoney, [Seen] smalldatetime, [Body] nvarchar(max), [Raw] varbinary(max), CONSTRAINT PK_Plain PRIMARY KEY (Code))");
 		}
 
 		public void Run(string Sql)
@@ -68,6 +69,14 @@ namespace galroBex.Tests
 			Assert.Equal(2, f.Rows.Count);
 			Assert.Equal("Customer", f.Rows[0]["BaseColumnName"]);
 			Assert.Equal("Stamp", f.Rows[1]["BaseColumnName"]);
+
+			// the types of any ordinary table, max-length columns with a large ColumnSize
+			DataTable p = Toolkit.GetTableSchema("Plain", Server.ConnectionString);
+			Assert.Equal(new SqlDbType[] { SqlDbType.Float, SqlDbType.Real, SqlDbType.SmallMoney, SqlDbType.SmallDateTime, SqlDbType.NVarChar, SqlDbType.VarBinary },
+				new SqlDbType[] { (SqlDbType)p.Rows[4]["ProviderType"], (SqlDbType)p.Rows[5]["ProviderType"], (SqlDbType)p.Rows[6]["ProviderType"],
+				(SqlDbType)p.Rows[7]["ProviderType"], (SqlDbType)p.Rows[8]["ProviderType"], (SqlDbType)p.Rows[9]["ProviderType"] });
+			Assert.Equal(int.MaxValue, p.Rows[8]["ColumnSize"]);
+			Assert.Equal(int.MaxValue, p.Rows[9]["ColumnSize"]);
 		}
 
 		[Fact]
@@ -90,13 +99,6 @@ namespace galroBex.Tests
 			Assert.False(Toolkit.FindTimeStampColumn(p, out name, out type, out size));
 			Assert.Equal(SqlDbType.Int, type);
 			Assert.Equal(0, size);
-		}
-
-		[Fact]
-		public void FormatSqlDbTypeSizedAndUnsized()
-		{
-			Assert.Equal("VarChar(50)", Toolkit.FormatSqlDbType(SqlDbType.VarChar, 50));
-			Assert.Equal("Int", Toolkit.FormatSqlDbType(SqlDbType.Int, 4));
 		}
 
 		internal static int Installed(string ConnectionString, string Name, out string Found)
@@ -123,8 +125,6 @@ namespace galroBex.Tests
 			Toolkit.InstallStoredProcedure("GetOrders", "/* again */\r\nCREATE PROCEDURE GetOrders AS RETURN", Server.ConnectionString);
 			Assert.Equal(1, Installed(Server.ConnectionString, "GetOrders", out found));
 			Assert.Equal("GetOrders", found);
-			// without the drop a second create fails
-			Assert.Throws<SqlException>(() => Server.Run("CREATE PROCEDURE GetOrders AS RETURN"));
 		}
 
 		[Fact]

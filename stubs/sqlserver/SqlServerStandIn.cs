@@ -416,7 +416,7 @@ namespace galroBex.Stubs.SqlServer
 						Keys.Add(Unquote(Regex.Replace(k, @"\s+(ASC|DESC)\s*$", "", RegexOptions.IgnoreCase)));
 					continue;
 				}
-				m = Regex.Match(Part, @"^(\[[^\]]+\]|\w+)\s+(\w+)\s*(\(\s*(\d+)\s*(,\s*(\d+)\s*)?\))?(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+				m = Regex.Match(Part, @"^(\[[^\]]+\]|\w+)\s+(\w+)\s*(\(\s*(\d+|max)\s*(,\s*(\d+)\s*)?\))?(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				if (!m.Success)
 					throw new SqlError(102, 15, "Incorrect syntax near '" + Part + "'.");
 				Column c = new Column();
@@ -424,7 +424,9 @@ namespace galroBex.Stubs.SqlServer
 				c.Type = m.Groups[2].Value.ToLowerInvariant();
 				if (c.Type == "rowversion")
 					c.Type = "timestamp";
-				if (m.Groups[4].Success)
+				if (m.Groups[4].Value.ToLowerInvariant() == "max")
+					c.Type += "(max)";
+				else if (m.Groups[4].Success)
 				{
 					c.Size = c.Precision = int.Parse(m.Groups[4].Value);
 					c.Scale = m.Groups[6].Success ? int.Parse(m.Groups[6].Value) : 0;
@@ -464,8 +466,12 @@ namespace galroBex.Stubs.SqlServer
 				case "tinyint": return new byte[] { 0x26, 1 };
 				case "bit": return new byte[] { 0x68, 1 };
 				case "decimal": case "numeric": return new byte[] { 0x6A, 17, (byte)c.Precision, (byte)c.Scale };
+				case "float": return new byte[] { 0x6D, 8 };
+				case "real": return new byte[] { 0x6D, 4 };
 				case "money": return new byte[] { 0x6E, 8 };
+				case "smallmoney": return new byte[] { 0x6E, 4 };
 				case "datetime": return new byte[] { 0x6F, 8 };
+				case "smalldatetime": return new byte[] { 0x6F, 4 };
 				case "uniqueidentifier": return new byte[] { 0x24, 16 };
 				case "timestamp": return new byte[] { 0xAD, 8, 0 };
 				case "varbinary": return new byte[] { 0xA5, (byte)n, (byte)(n >> 8) };
@@ -473,6 +479,10 @@ namespace galroBex.Stubs.SqlServer
 				case "varchar": return Concat(new byte[] { 0xA7, (byte)n, (byte)(n >> 8) }, Collation);
 				case "nchar": return Concat(new byte[] { 0xEF, (byte)(2 * n), (byte)(2 * n >> 8) }, Collation);
 				case "nvarchar": return Concat(new byte[] { 0xE7, (byte)(2 * n), (byte)(2 * n >> 8) }, Collation);
+				// (max): the length 0xFFFF marks the max-length types
+				case "varbinary(max)": return new byte[] { 0xA5, 0xFF, 0xFF };
+				case "varchar(max)": return Concat(new byte[] { 0xA7, 0xFF, 0xFF }, Collation);
+				case "nvarchar(max)": return Concat(new byte[] { 0xE7, 0xFF, 0xFF }, Collation);
 				default: return null;
 			}
 		}

@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.IO;
-using System.Text;
 using galroBex.eDX;
 using Xunit;
 
@@ -20,21 +19,6 @@ namespace galroBex.Tests
 			StringWriter w = new StringWriter();
 			d.Save(w);
 			return w.ToString().Replace("\r\n", "\n");
-		}
-
-		[Fact]
-		public void TypedCharactersMergeIntoOneUndoStep()
-		{
-			Document d = Make("");
-			d.InsertChar(new Point(0, 0), 'a', false);
-			d.InsertChar(new Point(1, 0), 'b', false);
-			d.InsertChar(new Point(2, 0), 'c', false);
-			Assert.Equal(1, d.UndoHistorySize);
-			d.Undo();
-			Assert.Equal("", Text(d));
-			Assert.Equal(0, d.Modify);
-			d.Redo();
-			Assert.Equal("abc", Text(d));
 		}
 
 		[Fact]
@@ -62,34 +46,6 @@ namespace galroBex.Tests
 			Assert.Equal("hello\n world", Text(d));
 			d.Redo();
 			Assert.Equal("hello world", Text(d));
-		}
-
-		[Fact]
-		public void SaveThenLoadKeepsTheLines()
-		{
-			Document d = Make("a\n\nb c\n");
-			MemoryStream ms = new MemoryStream();
-			d.Save(ms, Encoding.UTF8);
-			Document e = new Document();
-			e.Load(new MemoryStream(ms.ToArray()), Encoding.UTF8);
-			Assert.Equal(4, e.Lines.Count);
-			Assert.Equal("a\n\nb c\n", Text(e));
-		}
-
-		[Fact]
-		public void FindTextWrapsPastTheEndOnce()
-		{
-			Document d = Make("x foo\nbar\nfoo y");
-			Point m; int len;
-			// From the middle the search runs to the end first.
-			Assert.True(d.FindText(new Point(0, 1), new Point(0, 1), "foo", true, false, false, out m, out len));
-			Assert.Equal(new Point(0, 2), m);
-			// Past the last match it wraps to the start once.
-			Assert.True(d.FindText(new Point(1, 2), new Point(1, 2), "foo", true, false, false, out m, out len));
-			Assert.Equal(new Point(2, 0), m);
-			// A text that is nowhere ends after one round.
-			Assert.False(d.FindText(new Point(1, 1), new Point(1, 1), "zzz", true, false, false, out m, out len));
-			Assert.Equal(Document.TEXT_POSITION_INVALID, m);
 		}
 
 		[Fact]

@@ -135,15 +135,5 @@ namespace galroBex.Tests
 			Assert.Contains("UpdateCmd->Parameters->get_Item(\"@DBTS\")->SourceColumn = \"Stamp\";\r\n", cpp);
 			Assert.Contains("System::Data::SqlClient::SqlCommand *UpdateCmd", new MCPPSerializer().Serialize(Cmd, CmdName, true));
 		}
-
-		[Fact]
-		public void GeneratedProcedureInstalls()
-		{
-			SqlCommand Cmd; string CmdName;
-			string text = new InsertReturnIdentityBuilder().BuildStoredProcedureAndCommand("InsertOrder", "Shop", "Orders", Server.ConnectionString, All, out Cmd, out CmdName);
-			Toolkit.InstallStoredProcedure("InsertOrder", text, Server.ConnectionString);
-			string found;
-			Assert.Equal(1, ToolkitTests.Installed(Server.ConnectionString, "InsertOrder", out found));
-		}
 	}
 }

@@ -185,14 +185,17 @@ namespace galroBex.Tests
 		{
 			TestEdx e = new TestEdx();
 			e.Text = "1\n2\n3";
-			GotoDialog d = new GotoDialog((uint)e.Lines.Count);
-			d.Open();
-			Assert.Equal("Line number (1 - 3):", d.Controls.OfType<Label>().Single().Text);
-			NumericUpDown n = d.Controls.OfType<NumericUpDown>().Single();
-			Assert.Equal(1, n.Minimum);
-			Assert.Equal(3, n.Maximum);
-			n.Value = 3;
-			e.TextCursor = new Point(0, (int)d.LineNumber);
+			// disposed, so that the print test's timer finds no other open dialog
+			using (GotoDialog d = new GotoDialog((uint)e.Lines.Count))
+			{
+				d.Open();
+				Assert.Equal("Line number (1 - 3):", d.Controls.OfType<Label>().Single().Text);
+				NumericUpDown n = d.Controls.OfType<NumericUpDown>().Single();
+				Assert.Equal(1, n.Minimum);
+				Assert.Equal(3, n.Maximum);
+				n.Value = 3;
+				e.TextCursor = new Point(0, (int)d.LineNumber);
+			}
 			Assert.Equal(new Point(0, 2), e.TextCursor);
 		}
 	}

@@ -21,7 +21,7 @@ namespace galroBex.Tests
 			s.Start();
 			ConnectionString = "Data Source=127.0.0.1," + s.Port + ";Initial Catalog=Shop;User ID=sa;Password=pw;Pooling=false";
 			Run("CREATE TABLE [Orders] ([OrderID] int IDENTITY(1,1) NOT NULL PRIMARY KEY, [Customer] nvarchar(40) NOT NULL, " +
-				"[Note] varchar(200) NULL, [Total] money, [Placed] datetime NOT NULL, [Paid] bit NOT NULL, [Stamp] timestamp)");
+				"[Note] varchar(200) NULL, [Total] money, [Placed] datetime NOT NULL, [Paid] bit NOT NULL, [Stamp] timestamp, [Remark] nvarchar(max))");
 			Run("CREATE TABLE [Plain] ([Code] char(4) NOT NULL, [Data] varbinary(16), [Ref] uniqueidentifier, [Amount] decimal(10,2), " +
 				"[Ratio] float, [Rate] real, [Fee] smallmoney, [Seen] smalldatetime, [Body] nvarchar(max), [Raw] varbinary(max), CONSTRAINT PK_Plain PRIMARY KEY (Code))");
 		}
@@ -49,7 +49,7 @@ namespace galroBex.Tests
 		public void GetTableSchemaWithAndWithoutRowsFilter()
 		{
 			DataTable s = Toolkit.GetTableSchema("Orders", Server.ConnectionString);
-			Assert.Equal(7, s.Rows.Count);
+			Assert.Equal(8, s.Rows.Count);
 			DataRow id = s.Rows[0], customer = s.Rows[1], stamp = s.Rows[6];
 			Assert.Equal("OrderID", id["BaseColumnName"]);
 			Assert.Equal((int)SqlDbType.Int, (int)id["ProviderType"]);

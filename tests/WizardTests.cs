@@ -71,11 +71,11 @@ namespace galroBex.Tests
 		public void UpdateOnIdentity()
 		{
 			SqlCommand Cmd; string CmdName;
-			string text = Build(new UpdateOnIdentityBuilder(), "Orders", new string[] { "OrderID", "Note", "Paid", "Stamp" }, out Cmd, out CmdName);
-			Assert.Equal("CREATE PROCEDURE Proc1\r\n@OrderID Int\r\n, @Note VarChar(200)\r\n, @Paid Bit\r\n AS \r\nUPDATE [Orders] SET\r\n[Note] = @Note\r\n, [Paid] = @Paid\r\n\r\nWHERE [OrderID]=@OrderID\r\n\r\nRETURN\r\n", text);
+			string text = Build(new UpdateOnIdentityBuilder(), "Orders", new string[] { "OrderID", "Note", "Paid", "Stamp", "Remark" }, out Cmd, out CmdName);
+			Assert.Equal("CREATE PROCEDURE Proc1\r\n@OrderID Int\r\n, @Note VarChar(200)\r\n, @Paid Bit\r\n, @Remark NVarChar(max)\r\n AS \r\nUPDATE [Orders] SET\r\n[Note] = @Note\r\n, [Paid] = @Paid\r\n, [Remark] = @Remark\r\n\r\nWHERE [OrderID]=@OrderID\r\n\r\nRETURN\r\n", text);
 			Assert.Equal("UpdateCmd", CmdName);
 			Assert.Equal(UpdateRowSource.None, Cmd.UpdatedRowSource);
-			Assert.Equal(3, Cmd.Parameters.Count);
+			Assert.Equal(4, Cmd.Parameters.Count);
 			Param(Cmd, 1, "@Note", SqlDbType.VarChar, 200, "Note", ParameterDirection.Input);
 		}
 

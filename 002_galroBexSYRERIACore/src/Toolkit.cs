@@ -170,9 +170,8 @@ namespace galroBex.SYRERIA.Core
         {
             if (IncludeSizeForType(Type))
             {
-                // For max-length columns the schema reports a very large ColumnSize, which is
-                // printed as a number rather than "max".
-                return string.Format("{0}({1})", Type.ToString(), Size);
+                // For max-length columns the schema reports Int32.MaxValue, which is written "max".
+                return string.Format("{0}({1})", Type.ToString(), Size == Int32.MaxValue ? "max" : Size.ToString());
             }
             else
             {

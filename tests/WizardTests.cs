@@ -86,8 +86,8 @@ namespace galroBex.Tests
 			string text = Build(new TimeStampBasedUpdateBuilder(), "Orders", new string[] { "OrderID", "Total", "Stamp" }, out Cmd, out CmdName);
 			Assert.Equal("CREATE PROCEDURE Proc1\r\n@DBTS Timestamp OUTPUT\r\n, @OrderID Int\r\n, @Total Money\r\n, @Stamp Timestamp\r\n AS \r\n" +
 				"UPDATE [Orders] SET\r\n[Total] = @Total\r\n\r\nWHERE [Stamp]=@Stamp AND [OrderID]=@OrderID\r\n\r\n" +
-				"IF @@ROWCOUNT != 0\r\n  SELECT @DBTS=@@DBTS\r\nELSE\r\n  SELECT @DBTS=@Stamp\r\n\r\nRETURN\r\n", text);
-			Assert.Equal(UpdateRowSource.FirstReturnedRecord, Cmd.UpdatedRowSource);
+				"IF @@ROWCOUNT != 0\r\n  SELECT @DBTS=[Stamp] FROM [Orders] WHERE [OrderID]=@OrderID\r\nELSE\r\n  SELECT @DBTS=@Stamp\r\n\r\nRETURN\r\n", text);
+			Assert.Equal(UpdateRowSource.OutputParameters, Cmd.UpdatedRowSource);
 			Assert.Equal(4, Cmd.Parameters.Count);
 			Param(Cmd, 0, "@DBTS", SqlDbType.Timestamp, 8, "Stamp", ParameterDirection.Output);
 			Param(Cmd, 3, "@Stamp", SqlDbType.Timestamp, 8, "Stamp", ParameterDirection.Input);
@@ -117,7 +117,7 @@ namespace galroBex.Tests
 			Build(new TimeStampBasedUpdateBuilder(), "Orders", new string[] { "OrderID", "Note", "Stamp" }, out Cmd, out CmdName);
 
 			string cs = new CSSerializer().Serialize(Cmd, CmdName, false);
-			Assert.StartsWith("SqlCommand UpdateCmd = new SqlCommand(\"Proc1\");\r\nUpdateCmd.CommandType = CommandType.StoredProcedure;\r\nUpdateCmd.UpdatedRowSource = UpdateRowSource.FirstReturnedRecord;\r\n" +
+			Assert.StartsWith("SqlCommand UpdateCmd = new SqlCommand(\"Proc1\");\r\nUpdateCmd.CommandType = CommandType.StoredProcedure;\r\nUpdateCmd.UpdatedRowSource = UpdateRowSource.OutputParameters;\r\n" +
 				"UpdateCmd.Parameters.Add(\"@DBTS\", SqlDbType.Timestamp);\r\nUpdateCmd.Parameters[\"@DBTS\"].SourceColumn = \"Stamp\";\r\nUpdateCmd.Parameters[\"@DBTS\"].Direction = ParameterDirection.Output;\r\n", cs);
 			Assert.Contains("UpdateCmd.Parameters.Add(\"@Note\", SqlDbType.VarChar, 200, \"Note\");\r\n", cs);
 			string csq = new CSSerializer().Serialize(Cmd, CmdName, true);

@@ -77,7 +77,7 @@ namespace galroBex.SYRERIA
 
 			Cmd = new SqlCommand( ProcedureName );
 			Cmd.CommandType = CommandType.StoredProcedure;
-			Cmd.UpdatedRowSource = System.Data.UpdateRowSource.FirstReturnedRecord;
+			Cmd.UpdatedRowSource = System.Data.UpdateRowSource.OutputParameters;
 			CmdName = "UpdateCmd";
 
 
@@ -150,7 +150,7 @@ namespace galroBex.SYRERIA
 				"{1}\r\n" +
 				"WHERE [{2}]=@{3} AND [{4}]=@{5}\r\n\r\n" +
 				"IF @@ROWCOUNT != 0\r\n" +
-				"  SELECT @DBTS=@@DBTS\r\n" +
+				"  SELECT @DBTS=[{2}] FROM [{0}] WHERE [{4}]=@{5}\r\n" +
 				"ELSE\r\n" +
 				"  SELECT @DBTS=@{3}\r\n\r\n" + 
 				"RETURN",

@@ -46,6 +46,12 @@ namespace galroBex.Tests
 			Assert.Equal("hello\n world", Text(d));
 			d.Redo();
 			Assert.Equal("hello world", Text(d));
+
+			// an undo step's size: the item's own, and more for the text it holds
+			TextActionItem item = new TextActionItem(Document.ActionType.InsertString);
+			int size = item.GetSize();
+			item.m_UserData.str = "ab";
+			Assert.True(item.GetSize() > size);
 		}
 
 		[Fact]

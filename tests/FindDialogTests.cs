@@ -21,6 +21,8 @@ namespace galroBex.Tests
 			public bool Case { get { return MatchCase.Checked; } }
 			public bool Regex { get { return RegExEnable.Checked; } }
 			public bool WholeWord { get { return MatchWholeWord.Checked; } }
+			public bool Up { set { SearchUp.Checked = value; } }
+			public SearchArguments Args { get { return BuildArgs(); } }
 			public object[] Finds { get { object[] a = new object[Expression.Items.Count]; Expression.Items.CopyTo(a, 0); return a; } }
 			public object[] Replaces { get { object[] a = new object[ReplaceExpression.Items.Count]; ReplaceExpression.Items.CopyTo(a, 0); return a; } }
 		}
@@ -41,6 +43,23 @@ namespace galroBex.Tests
 			Assert.False(e.WholeWord);
 			Assert.Equal(new object[] { "newer", "old" }, e.Finds);
 			Assert.Equal(new object[] { "new" }, e.Replaces);
+
+			// a history longer than its size is written cut to the size
+			e.SearchExpressionHistorySize = 1;
+			ms = new MemoryStream();
+			e.WriteSettings(ms);
+			Dialog f = new Dialog();
+			f.ReadSettings(new MemoryStream(ms.ToArray()));
+			Assert.Equal(new object[] { "newer" }, f.Finds);
+		}
+
+		[Fact]
+		public void SearchUpGoesIntoTheSearchArguments()
+		{
+			Dialog d = new Dialog();
+			d.Set(false, false, "x", "y");
+			d.Up = true;
+			Assert.True(d.Args.Up);
 		}
 	}
 }

@@ -1851,7 +1851,7 @@ namespace galroBex.eDX
 						}
 
 						pointEndResult.Y = pointStart.Y + nLen - 1;
-						pointEndResult.X = Lines[pointEndResult.Y].Length;
+						pointEndResult.X = pointEnd.X;
 
 						pointEnd.Y = pointEndResult.Y;
 					}

@@ -459,11 +459,11 @@ namespace galroBex.eDX
 		}
 
 		/// <summary>
-		/// Copies at most MaxCount items, but the array is sized to the full count. For example, 12
-		/// items with MaxCount 10 give a 12-element array whose last two entries are null.
+		/// Copies at most MaxCount items. For example, 12 items with MaxCount 10 give a 10-element
+		/// array.
 		/// </summary>
 		protected virtual String[] ComboBoxObjectCollection2Array(ComboBox.ObjectCollection collection, int MaxCount) {
-			String[] result = new String[collection.Count];
+			String[] result = new String[Math.Min(collection.Count, MaxCount)];
 			for (int i =0; i < Math.Min(collection.Count, MaxCount); i++) {
 				result[i] = (String) collection[i];
 			}
@@ -574,6 +574,7 @@ namespace galroBex.eDX
 			Args.Expression = Expression.Text;
 			Args.RegExp = RegExEnable.Checked;
 			Args.WholeWords = MatchWholeWord.Checked;
+			Args.Up = SearchUp.Checked;
 			return Args;
 		}
 

@@ -169,30 +169,29 @@ namespace galroBex.eDX
 						}
 					}
 				}
+			}
 
-				Char2ParseInfoMap _k = ParseTree;
-				// The single-line comment marker goes into the same tree, so it is only added when
-				// at least one keyword exists; with no keywords, CommentID is never registered.
-				string _s = CommentID;
-				
-				// A null CommentID gives a count of zero and the loop adds nothing.
-				for( int i = 0, _n = _s == null ? 0 : _s.Length; i < _n; ++i )
+			Char2ParseInfoMap _k = ParseTree;
+			// The single-line comment marker goes into the same tree, with or without keywords.
+			string _s = CommentID;
+			
+			// A null CommentID gives a count of zero and the loop adds nothing.
+			for( int i = 0, _n = _s == null ? 0 : _s.Length; i < _n; ++i )
+			{
+				ParseNode _l;
+
+				if( _k.Lookup(_s[i], out _l) )
 				{
-					ParseNode _l;
-
-					if( _k.Lookup(_s[i], out _l) )
-					{
-						_k = _l.Childs;
-					}
-					else
-					{
-						_l = new ParseNode(
+					_k = _l.Childs;
+				}
+				else
+				{
+					_l = new ParseNode(
                             i < _n - 1 ? TextCategory.NONE : TextCategory.COMMENT,
                             CaseSensitive ? false : true);
-						
-						_k[_s[i]] = _l;
-						_k = _l.Childs;
-					}
+					
+					_k[_s[i]] = _l;
+					_k = _l.Childs;
 				}
 			}
 

@@ -20,7 +20,7 @@ namespace galroBex.eDX
 		internal string Evaluate(string Expression)
 		{
 			string Result = Expression;
-			Result = Regex.Replace(Result, @"(?<Title>%Title%)", Document.DocumentName);
+			Result = Regex.Replace(Result, @"(?<Title>%Title%)", Document.DocumentName.Replace("$", "$$"));
 			Result = Regex.Replace(Result, @"(?<Page>%Page%)", "" + Document.PageCount);
 			Result = Regex.Replace(Result, @"(?<Date>%Date%)", DateTime.Now.ToShortDateString());
 			return Regex.Replace(Result, @"(?<Time>%Time%)", DateTime.Now.ToLongTimeString());

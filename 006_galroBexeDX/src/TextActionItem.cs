@@ -9,9 +9,11 @@ namespace galroBex.eDX
 	// Action Items permit to undo, redo all the document actions, so they should be small in storage consumption
 
 	#region class TextActionItem
+	[StructLayout(LayoutKind.Sequential)]
 	internal class TextActionItem
 	{
 		#region class UserData
+		[StructLayout(LayoutKind.Sequential)]
 		internal class UserData
 		{
 			public char	c;

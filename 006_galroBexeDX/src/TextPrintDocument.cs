@@ -124,14 +124,14 @@ namespace galroBex.eDX
 			while( ( Count < LinesPerPage ) && ( Overflow != null ) )
 			{
 				YPos = R.Top+(Count*LineHeight);
-				int PrintedLines = PrintLine(ev, Overflow, YPos);
+				int PrintedLines = PrintLine(ev, Overflow, YPos, R.Bottom);
 				Count += PrintedLines;
 			}				
 
 			while( ( Count < LinesPerPage ) && ( ( Line = Reader.ReadLine()) != null ) )
 			{
 				YPos = R.Top+(Count*LineHeight);
-				int PrintedLines = PrintLine(ev, Line, YPos);
+				int PrintedLines = PrintLine(ev, Line, YPos, R.Bottom);
 				Count += PrintedLines;
 			}				
 
@@ -145,9 +145,9 @@ namespace galroBex.eDX
 				ev.Graphics.DrawString( Evaluator.Evaluate(FooterExpression) , this.Font, Brushes.Black, RAux, new StringFormat());
 			}
 
-			// More pages are only requested when the last ReadLine returned a line. If the page
-			// fills while Overflow still holds text and no new line was read, the job ends there.
-			if( Line != null )
+			// More pages are requested while the last ReadLine returned a line or Overflow still
+			// holds text.
+			if( Line != null || Overflow != null )
 			{
 				ev.HasMorePages = true;
 			}
@@ -157,7 +157,7 @@ namespace galroBex.eDX
 			}
 		}
 
-		int PrintLine( PrintPageEventArgs e, string Text, float yStartPos )
+		int PrintLine( PrintPageEventArgs e, string Text, float yStartPos, float yEndPos )
 		{
 			Graphics g = e.Graphics;
 			Margins m = e.PageSettings.Margins;
@@ -165,10 +165,9 @@ namespace galroBex.eDX
 			int LinesFilled;
 			int CharactersFitted;
 
-			// The rectangle reaches the full margin height from yStartPos, so a long line can wrap
-			// down past the page body; only the characters MeasureString says fit are kept, and
-			// the rest go to Overflow.
-			RectangleF Rect = new RectangleF(m.Left, yStartPos , e.MarginBounds.Width,  e.MarginBounds.Height);
+			// The rectangle reaches from yStartPos down to the bottom of the page body; only the
+			// characters MeasureString says fit are kept, and the rest go to Overflow.
+			RectangleF Rect = new RectangleF(m.Left, yStartPos , e.MarginBounds.Width,  yEndPos-yStartPos);
 			
 			g.MeasureString ( Text, Font, Rect.Size , Format, out CharactersFitted, out LinesFilled);
 

@@ -81,7 +81,7 @@ namespace galroBex.eDX
 		#endregion
 
 		#region GetTabbedTextExtentW
-		[DllImport("user32.dll")]
+		[DllImport("user32.dll", CharSet=CharSet.Unicode)]
 		public static extern uint GetTabbedTextExtentW(IntPtr hDC,
 			string lpString,
 			int nCount,

@@ -22,9 +22,10 @@ namespace EDXPad
         
         protected void OnToolBarButtonClick(object sender, ToolBarButtonClickEventArgs e)
         {
-            // A button not yet seen by Update has no list, so al is null and the foreach throws
-            // NullReferenceException.
+            // A button not yet seen by Update has no list and no handlers to run.
             ArrayList al = (ArrayList)Handlers[e.Button];
+            if(al == null)
+                return;
             foreach(EventHandler eh in al)
                 eh(sender, EventArgs.Empty);
         }

@@ -1418,9 +1418,8 @@ namespace EDXPad
         }
 
         /// <summary>
-        /// Cancel keeps the window open. Yes with a failed or cancelled save still lets it close,
-        /// because e.Cancel is set only for Cancel. A dismissed prompt returns Cancel with
-        /// YesNoCancel, so it also keeps the window open.
+        /// Cancel, or Yes with a failed or cancelled save, keeps the window open. A dismissed
+        /// prompt returns Cancel with YesNoCancel, so it also keeps the window open.
         /// </summary>
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
@@ -1432,6 +1431,7 @@ namespace EDXPad
                 {
                     case DialogResult.Yes:
                         if(Save()) Clear();
+                        else e.Cancel = true;
                         break;
                     case DialogResult.No:
                         Clear();
@@ -1816,19 +1816,21 @@ namespace EDXPad
         }
 
         /// <summary>
-        /// Popup runs each time the menu opens, and MenuItems.Add moves each item out of its old
-        /// parent menu. So Copy, Cut and Paste are taken from the Edit menu and land in positions 0
-        /// to 2 here, ahead of the separator and the Language item.
+        /// Popup runs each time the menu opens. Copies of the Edit menu's Copy, Cut and Paste,
+        /// which stay in the Edit menu, land in positions 0 to 2 here, ahead of the separator and
+        /// the Language item; the last popup's copies are removed first.
         /// </summary>
         private void contextMenu1_Popup(object sender, System.EventArgs e)
         {
             ContextMenu cm = (ContextMenu) sender;
 
-            // These are the same MenuItem objects as the Edit menu's, so their Enabled state,
-            // which UpdateUI keeps current, carries over to the context menu.
-            cm.MenuItems.Add(0, EditCopy);
-            cm.MenuItems.Add(1, EditCut);
-            cm.MenuItems.Add(2, EditPaste);
+            while( cm.MenuItems.Count > 2 )
+                cm.MenuItems.RemoveAt(0);
+            // CloneMenu copies the Enabled state, which UpdateUI keeps current, and the Click
+            // handlers of the Edit menu's items.
+            cm.MenuItems.Add(0, EditCopy.CloneMenu());
+            cm.MenuItems.Add(1, EditCut.CloneMenu());
+            cm.MenuItems.Add(2, EditPaste.CloneMenu());
         }
 
         private void DevGuide_Click(object sender, System.EventArgs e)

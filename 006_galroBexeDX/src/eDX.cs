@@ -780,14 +780,11 @@ namespace galroBex.eDX
 			Point Start, End;
 			GetSelection(out Start, out End);
 			Doc.RemoveRange(Start, End, false);
-			int Tail = Doc.Lines[Start.Y].Length - Start.X;
 			LineCollection Lines = new LineCollection();
 			Doc.String2Lines(ref Lines, Text);
 			if (Text.Length == 0)
 				return Start;
-			Point After = Doc.InsertLines(Start, Lines, false);
-			After.X = Doc.Lines[After.Y].Length - Tail;
-			return After;
+			return Doc.InsertLines(Start, Lines, false);
 		}
 
 		public void Clear()

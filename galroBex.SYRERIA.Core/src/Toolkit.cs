@@ -64,13 +64,13 @@ namespace galroBex.SYRERIA.Core
             System.Collections.ArrayList Delete = new System.Collections.ArrayList();
             // Removing rows while enumerating Schema.Rows would invalidate the enumerator, so the
             // matches are collected first and removed afterwards.
-            foreach (DataRow ary in Schema.Rows)
+            foreach (DataRow Row in Schema.Rows)
             {
                 // If it's not in the Columns collection, then mark the schema row as
                 // one to remove.
-                if (!Columns.Contains((string)ary["BaseColumnName"]))
+                if (!Columns.Contains((string)Row["BaseColumnName"]))
                 {
-                    Delete.Add(ary);
+                    Delete.Add(Row);
                 }
             }
 
@@ -126,15 +126,15 @@ namespace galroBex.SYRERIA.Core
             ColumnName = null;
             ColumnType = SqlDbType.Variant;
             ColumnSize = 0;
-            foreach (DataRow ary in SchemaTable.Rows)
+            foreach (DataRow Row in SchemaTable.Rows)
             {
                 // Needs an IsIdentity column, which appears only when the schema came from
                 // GetTableSchema's KeyInfo read.
-                if ((bool)ary["IsIdentity"])
+                if ((bool)Row["IsIdentity"])
                 {
-                    ColumnName = (string)ary["BaseColumnName"];
-                    ColumnType = (SqlDbType)ary["ProviderType"];
-                    ColumnSize = (int)ary["ColumnSize"];
+                    ColumnName = (string)Row["BaseColumnName"];
+                    ColumnType = (SqlDbType)Row["ProviderType"];
+                    ColumnSize = (int)Row["ColumnSize"];
                     return true;
                 }
             }
@@ -150,13 +150,13 @@ namespace galroBex.SYRERIA.Core
             ColumnName = null;
             ColumnType = SqlDbType.Int;
             ColumnSize = 0;
-            foreach (DataRow ary in SchemaTable.Rows)
+            foreach (DataRow Row in SchemaTable.Rows)
             {
-                if ((SqlDbType)ary["ProviderType"] == SqlDbType.Timestamp)
+                if ((SqlDbType)Row["ProviderType"] == SqlDbType.Timestamp)
                 {
-                    ColumnName = (string)ary["BaseColumnName"];
-                    ColumnType = (SqlDbType)ary["ProviderType"];
-                    ColumnSize = (int)ary["ColumnSize"];
+                    ColumnName = (string)Row["BaseColumnName"];
+                    ColumnType = (SqlDbType)Row["ProviderType"];
+                    ColumnSize = (int)Row["ColumnSize"];
                     return true;
                 }
             }

@@ -126,120 +126,120 @@ namespace galroBex.eDX
 
 			if( Keywords.Count != 0 )
 			{
-				string[] s = new String[Keywords.Count];
+				string[] Words = new String[Keywords.Count];
 
-				Keywords.CopyTo(s, 0);
+				Keywords.CopyTo(Words, 0);
                 if (!CaseSensitive)
                 {
-                    for (int i = 0; i < s.Length; i++)
+                    for (int i = 0; i < Words.Length; i++)
                     {
                         // Keywords are lowered before insertion so a case-insensitive tree holds
                         // one path per word, for example "Class" and "CLASS" both become "class".
-                        s[i] = s[i].ToLower();
+                        Words[i] = Words[i].ToLower();
                     }
                 }
 				// Sorting puts shared prefixes next to each other; the tree itself does not depend
 				// on the order.
-				Array.Sort(s);
+				Array.Sort(Words);
 
-				for( int i = 0; i < s.Length; i++ )
+				for( int i = 0; i < Words.Length; i++ )
 				{
-					Char2ParseInfoMap l = ParseTree;
-					string k = s[i];
+					Char2ParseInfoMap Map = ParseTree;
+					string Word = Words[i];
 					
-					for( int j = 0, jn = k.Length; j < jn; ++j )
+					for( int j = 0, Length = Word.Length; j < Length; ++j )
 					{
-						ParseNode n;
+						ParseNode Node;
 
 						// An existing node is reused without changing its category, so a word that
 						// is a prefix of an earlier-inserted longer word keeps the NONE category
 						// the longer word gave it.
-						if( l.Lookup(k[j], out n ) )
+						if( Map.Lookup(Word[j], out Node ) )
 						{
-							l = n.Childs;
+							Map = Node.Childs;
 						}
 						else
 						{
-							n = new ParseNode(
-                                j < jn - 1 ? TextCategory.NONE : TextCategory.KEYWORD,
+							Node = new ParseNode(
+                                j < Length - 1 ? TextCategory.NONE : TextCategory.KEYWORD,
                                 CaseSensitive ? false : true);
 
-							l[k[j]] = n;
-							l = n.Childs;
+							Map[Word[j]] = Node;
+							Map = Node.Childs;
 						}
 					}
 				}
 			}
 
-			Char2ParseInfoMap _k = ParseTree;
+			Char2ParseInfoMap CommentMap = ParseTree;
 			// The single-line comment marker goes into the same tree, with or without keywords.
-			string _s = CommentID;
+			string Comment = CommentID;
 			
 			// A null CommentID gives a count of zero and the loop adds nothing.
-			for( int i = 0, _n = _s == null ? 0 : _s.Length; i < _n; ++i )
+			for( int i = 0, Length = Comment == null ? 0 : Comment.Length; i < Length; ++i )
 			{
-				ParseNode _l;
+				ParseNode Node;
 
-				if( _k.Lookup(_s[i], out _l) )
+				if( CommentMap.Lookup(Comment[i], out Node) )
 				{
-					_k = _l.Childs;
+					CommentMap = Node.Childs;
 				}
 				else
 				{
-					_l = new ParseNode(
-                            i < _n - 1 ? TextCategory.NONE : TextCategory.COMMENT,
+					Node = new ParseNode(
+                            i < Length - 1 ? TextCategory.NONE : TextCategory.COMMENT,
                             CaseSensitive ? false : true);
 					
-					_k[_s[i]] = _l;
-					_k = _l.Childs;
+					CommentMap[Comment[i]] = Node;
+					CommentMap = Node.Childs;
 				}
 			}
 
 			// Block comment markers are added whether or not there are keywords; a null marker is
 			// skipped by the zero-length loop.
-			Char2ParseInfoMap k2 = ParseTree;
-			string s2 = StartBlockCommentID;
+			Char2ParseInfoMap BlockCommentMap = ParseTree;
+			string BlockComment = StartBlockCommentID;
 		
-			for( int i = 0, n = s2 == null ? 0 : s2.Length; i < n; ++i )
+			for( int i = 0, Length = BlockComment == null ? 0 : BlockComment.Length; i < Length; ++i )
 			{
-				ParseNode l;
+				ParseNode Node;
 				
-				if( k2.Lookup(s2[i], out  l) )
+				if( BlockCommentMap.Lookup(BlockComment[i], out  Node) )
 				{
-					k2 = l.Childs;
+					BlockCommentMap = Node.Childs;
 				}
 				else
 				{
-					l = new ParseNode(
-                            i < n - 1 ? TextCategory.NONE : TextCategory.BLOCKCOMMENT,
+					Node = new ParseNode(
+                            i < Length - 1 ? TextCategory.NONE : TextCategory.BLOCKCOMMENT,
                             CaseSensitive ? false : true);
 
-					k2[s2[i]] = l;
-					k2 = l.Childs;
+					BlockCommentMap[BlockComment[i]] = Node;
+					BlockCommentMap = Node.Childs;
 				}
 			}
 
 			// The walk restarts at the root so the end marker is its own path and not a
 			// continuation of the start marker.
-			k2 = ParseTree;
-			s2 = EndBlockCommentID;
+			BlockCommentMap = ParseTree;
+			BlockComment = EndBlockCommentID;
 	
-			for( int i = 0, n = s2 == null ? 0 : s2.Length; i < n; ++i )
+			for( int i = 0, Length = BlockComment == null ? 0 : BlockComment.Length; i < Length; ++i )
 			{
-				ParseNode l;
+				ParseNode Node;
 					
-				if( k2.Lookup(s2[i], out l)  )
+				if( BlockCommentMap.Lookup(BlockComment[i], out Node)  )
 				{
-					k2 = l.Childs;
+					BlockCommentMap = Node.Childs;
 				}
 				else
 				{
-					l = new ParseNode( 
-                        i < n - 1 ? TextCategory.NONE : TextCategory.ENDBLOCKCOMMENT,
+					Node = new ParseNode( 
+                        i < Length - 1 ? TextCategory.NONE : TextCategory.ENDBLOCKCOMMENT,
                         CaseSensitive ? false : true);
 
-					k2[s2[i]] = l;
-					k2 = l.Childs;
+					BlockCommentMap[BlockComment[i]] = Node;
+					BlockCommentMap = Node.Childs;
 				}
 			}
 		}

@@ -489,11 +489,7 @@ namespace EDXPad
         /// </summary>
         void UpdateSCLanguage()
         {
-            galroBex.eDX.LanguageDescription ldl = null;
-
-            ldl = edx.Librarian.Detect(FilePath);
-
-            edx.Librarian.CurrentLanguage = ldl;
+            edx.Librarian.CurrentLanguage = edx.Librarian.Detect(FilePath);
         }
 
         void Clear()
@@ -1400,7 +1396,7 @@ namespace EDXPad
             this.Name = "eDXPad";
             this.Text = "eDXPad";
             this.Closing += new System.ComponentModel.CancelEventHandler(this.EDXPad_Closing);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.EDXPad_Load);
             this.Paint += new System.Windows.Forms.PaintEventHandler(this.EDXPad_Paint);
             ((System.ComponentModel.ISupportInitialize)(this.StatusBarPanel1)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.statusBarPanel3)).EndInit();
@@ -1462,7 +1458,7 @@ namespace EDXPad
         /// Menu check marks are taken from the controls' designer state, so each View item starts
         /// matching what is shown.
         /// </summary>
-        private void Form1_Load(object sender, System.EventArgs e)
+        private void EDXPad_Load(object sender, System.EventArgs e)
         {
             ViewToolBar.Checked = toolBar1.Visible;
             ViewStatusBar.Checked = StatusBar.Visible;

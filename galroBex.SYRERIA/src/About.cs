@@ -65,7 +65,7 @@ namespace galroBex.SYRERIA
 				// Load rich text information file
 				file = Assembly.GetExecutingAssembly().GetManifestResourceStream(@"galroBex.SYRERIA.res.information.rtf");
 				StreamReader reader = new StreamReader(file);
-				richTextBox1.Rtf = (string)reader.ReadToEnd();
+				richTextBox1.Rtf = reader.ReadToEnd();
 				reader.Close();
 			}
 			catch (Exception)

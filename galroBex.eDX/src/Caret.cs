@@ -51,7 +51,7 @@ namespace galroBex.eDX
 				Point p = new Point();
 				// The result is ignored, so on failure p stays at 0,0 and the getter returns minus
 				// the offset.
-				bool Dummy = GetCaretPos(ref p);
+				GetCaretPos(ref p);
 				return new Point(p.X - this.CaretOffset.X, p.Y - this.CaretOffset.Y);
 			}
 			set

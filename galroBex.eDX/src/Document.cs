@@ -241,7 +241,6 @@ namespace galroBex.eDX
 					pTopItem.SequenceLength = i;
 				}
 			
-				int nRemain = UndoStack.Count;
 				if(Modify == 0)
 				{
 					SetModifiedFlag(false);
@@ -252,7 +251,7 @@ namespace galroBex.eDX
 			{
 				// Beeps when there is nothing to undo or the document is read-only.
 				// UndoStatusChanged still fires below.
-				Win32.MessageBeep(48);
+				Win32.MessageBeep(Win32.MB_ICONEXCLAMATION);
 			}
 			OnUndoStatusChanged(new EventArgs());
 		}
@@ -326,7 +325,6 @@ namespace galroBex.eDX
 					pTopItem.SequenceLength = i;
 				}
 			
-				int nRemain = RedoStack.Count;
 				if(Modify == 0)
 				{
 					SetModifiedFlag(false);
@@ -334,7 +332,7 @@ namespace galroBex.eDX
 			}
 			else
 			{
-				Win32.MessageBeep(48);
+				Win32.MessageBeep(Win32.MB_ICONEXCLAMATION);
 			}
 			OnUndoStatusChanged(new EventArgs());
 		}

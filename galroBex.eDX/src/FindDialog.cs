@@ -320,13 +320,6 @@ namespace galroBex.eDX
 		{
 			AddSearchHistoryItem();
 			
-			SearchArguments Args = new SearchArguments();
-
-			Args.CaseSensitive = MatchCase.Checked;
-			Args.Expression = Expression.Text;
-			Args.RegExp = RegExEnable.Checked;
-			Args.WholeWords = MatchWholeWord.Checked;
-
 			ISearchable s = (ISearchable) Target;
 
 			// SearchContext is passed by reference so the target can carry its position between

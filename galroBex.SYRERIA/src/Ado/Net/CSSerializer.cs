@@ -56,14 +56,14 @@ namespace galroBex.SYRERIA.Ado.Net
 					sb.Append( string.Format("{0}.Parameters.Add(\"{1}\", {3}SqlDbType.{2});\r\n",
 						CommandName, p.ParameterName, p.SqlDbType, UseFullyQualifiedTypes ? "System.Data." : "" ));
 					sb.Append( string.Format("{0}.Parameters[\"{1}\"].SourceColumn = \"{2}\";\r\n",
-						CommandName, p.ParameterName.ToString(), p.SourceColumn));
+						CommandName, p.ParameterName, p.SourceColumn));
 				}
 
 				// Input is the parameter default, so only output-style directions need a line.
 				if( p.Direction != System.Data.ParameterDirection.Input )
 				{
 					sb.Append( string.Format("{0}.Parameters[\"{1}\"].Direction = {3}ParameterDirection.{2};\r\n",
-						CommandName, p.ParameterName.ToString(), p.Direction, UseFullyQualifiedTypes ? "System.Data." : "" ));
+						CommandName, p.ParameterName, p.Direction, UseFullyQualifiedTypes ? "System.Data." : "" ));
 				}
 			}
 
